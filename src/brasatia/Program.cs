@@ -79,7 +79,7 @@ namespace brasatia
                         productionOrder.SOOrderType = "SO";
                         productionOrder.SOLineNbr = detail.LineNbr;
                         lineCounter++;
-                        AcumaticaREST.CreateProductionOrder(config, ref productionOrder, "https://vendor-erp.example", "api.user", "<password>", "VENDOR SANDBOX", null, null);
+                        AcumaticaREST.CreateProductionOrder(config, ref productionOrder, settings.Acumatica.Url, settings.Acumatica.Username, settings.Acumatica.Password, settings.Acumatica.Tenant, null, null);
                         //Write ProductionOrder OrderNbr
                         email.ProductionOrders.Add(productionOrder);
                     }
@@ -87,7 +87,7 @@ namespace brasatia
 
                 foreach (EmailAttachment email in pos)
                 {
-                    AcumaticaREST.ReleaseAndLinkProductionOrders(config, email, "https://vendor-erp.example", "api.user", "<password>", "VENDOR SANDBOX", null, null);
+                    AcumaticaREST.ReleaseAndLinkProductionOrders(config, email, settings.Acumatica.Url, settings.Acumatica.Username, settings.Acumatica.Password, settings.Acumatica.Tenant, null, null);
                 }
             }
             catch (Exception ex)
@@ -96,15 +96,15 @@ namespace brasatia
             }
             finally
             {
-                AcumaticaREST.APILogout("https://vendor-erp.example", "api.user", "<password>", "VENDOR SANDBOX", null, null);
+                AcumaticaREST.APILogout(settings.Acumatica.Url, settings.Acumatica.Username, settings.Acumatica.Password, settings.Acumatica.Tenant, null, null);
             }
 
-            using (RestService rs = new RestService("https://vendor-erp.example", "api.user", "<password>", "VENDOR SANDBOX", "en_US"))
+            using (RestService rs = new RestService(settings.Acumatica.Url, settings.Acumatica.Username, settings.Acumatica.Password, settings.Acumatica.Tenant, "en_US"))
             {
                 foreach (EmailAttachment email in pos) {
                     try
                     {
-                        AcumaticaREST.PutFile(rs, email.SalesOrder, "https://vendor-erp.example", "SO", email.SalesOrder.OrderNbr.Value.ToString(), email.FileName, email.Content);
+                        AcumaticaREST.PutFile(rs, email.SalesOrder, settings.Acumatica.Url, "SO", email.SalesOrder.OrderNbr.Value.ToString(), email.FileName, email.Content);
                     } catch { }
                 }
             }
