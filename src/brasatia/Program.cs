@@ -46,6 +46,8 @@ namespace brasatia
                     } catch (Exception exc)
                     {
                         email.Errors.Add($"{DateTime.Now.ToShortDateString()} {DateTime.Now.ToShortTimeString()} {exc.Message}");
+                        Console.WriteLine(exc.Message);
+                        continue;
                     }
 
                     email.SalesOrder = PDFHelper.PDFBuildSalesOrder(PDFHelper.PDFLinesToText(email.FilePath));
@@ -85,7 +87,7 @@ namespace brasatia
                     }
                 }
 
-                foreach (EmailAttachment email in pos)
+                foreach (EmailAttachment email in pos.Where(x => x.SalesOrder != null))
                 {
                     AcumaticaREST.ReleaseAndLinkProductionOrders(config, email, settings.Acumatica.Url, settings.Acumatica.Username, settings.Acumatica.Password, settings.Acumatica.Tenant, null, null);
                 }

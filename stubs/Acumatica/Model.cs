@@ -55,6 +55,7 @@ namespace Acumatica.Default_20_200_001.Model
 {
     public class SalesOrder : Entity
     {
+        public ValueField<string> OrderType { get; set; }
         public ValueField<string> OrderNbr { get; set; }
         public ValueField<string> CustomerID { get; set; }
         public ValueField<string> CustomerOrder { get; set; }

@@ -91,16 +91,18 @@ namespace brasatia.Tests
         }
 
         [Fact]
-        public void AnUnreadablePurchaseOrderStopsTheRunAndTheOrdersMadeGetTheirPdfs()
+        public void AnUnreadablePurchaseOrderIsSkippedAndTheOthersAreMade()
         {
             var pdf = TestFiles.MakePdf(TestFiles.PoLines.Select(x => x.Replace("P-48213", "P-50001")));
-            var output = RunProgram(("po.pdf", pdf), ("broken.pdf", new byte[] { 1, 2, 3 }));
+            var last = TestFiles.MakePdf(TestFiles.PoLines.Select(x => x.Replace("P-48213", "P-50002")));
+            var output = RunProgram(("po.pdf", pdf), ("broken.pdf", new byte[] { 1, 2, 3 }), ("last.pdf", last));
 
             var error = Assert.ThrowsAny<Exception>(() => PDFHelper.PDFLinesToText(Path.Combine(FileActions.Attachments, "BROKEN2.PDF")));
             Assert.Contains(error.Message, output);
             var salesOrder = SalesOrderOf("P-50001");
             Assert.Equal("PO1.PDF", (string)salesOrder["files"].Single()["name"]);
-            Assert.Null(salesOrder["Details"][0]["custom"]["Transactions"]["AMProdOrdID"]);
+            Assert.NotNull(salesOrder["Details"][0]["custom"]["Transactions"]["AMProdOrdID"]);
+            Assert.Equal("LAST3.PDF", (string)SalesOrderOf("P-50002")["files"].Single()["name"]);
         }
 
         [Fact]

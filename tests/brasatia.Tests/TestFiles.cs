@@ -39,7 +39,7 @@ namespace brasatia.Tests
             message.Subject = subject;
             var body = new BodyBuilder { TextBody = "Our order is attached." };
             foreach (var attachment in attachments)
-                body.Attachments.Add(attachment.Name, attachment.Content);
+                body.Attachments.Add(attachment.Name, attachment.Content).ContentDisposition.FileName = attachment.Name;
             message.Body = body.ToMessageBody();
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             message.WriteTo(path);

@@ -47,7 +47,7 @@ namespace brasatia.AClasses
 
         public static void ReleaseAndLinkProductionOrders(RestService config, EmailAttachment email, string url, string username, string password, string tenant, string branch, string locale)
         {
-            var salesOrder = new SalesOrder { OrderNbr = email.SalesOrder.OrderNbr, Details = new List<SalesOrderDetail>() };
+            var salesOrder = new SalesOrder { OrderType = "SO", OrderNbr = email.SalesOrder.OrderNbr, Details = new List<SalesOrderDetail>() };
             foreach (ProductionOrder productionOrder in email.ProductionOrders)
             {
                 config.Post($"{ProductionOrderPath}/ReleaseOrder", new { entity = productionOrder });

@@ -73,7 +73,7 @@ namespace brasatia.EClasses
 							FileAttachment fa = (FileAttachment)attachment;
 
 							email.Content = fa.Content;
-							email.FileName = fa.Name.ToUpper().Replace(".PDF", $"{counter}.PDF");
+							email.FileName = Path.GetFileName(fa.Name).ToUpper().Replace(".PDF", $"{counter}.PDF");
 							counter++;
 							email.Sender = message.From.EmailAddress;
 
