@@ -2,7 +2,6 @@ using iTextSharp.text;
 using iTextSharp.text.pdf;
 using iTextSharp.text.pdf.parser;
 using Acumatica.Default_20_200_001.Model;
-using System.Text;
 using System.Text.RegularExpressions;
 using Acumatica.RESTClient.Model;
 
@@ -93,9 +92,7 @@ namespace brasatia.PClasses
             var number = order.ShipToAddress.PostalCode.Value;
             number = number.Replace("-", "");
 
-            var n = 0;
-            var test = int.TryParse(number, out n);
-            if (test)
+            if (int.TryParse(number, out _))
                 order.ShipToAddress.Country = "US";
             else
                 order.ShipToAddress.Country = "CA";
@@ -129,10 +126,9 @@ namespace brasatia.PClasses
             {
 
                 var trimmed = lines[i].Trim();
-                string line = trimmed.Substring(0, Math.Min(3, trimmed.Length)).Trim();
+                string quantity = trimmed.Substring(0, Math.Min(3, trimmed.Length)).Trim();
 
-                var n = 0;
-                if (int.TryParse(line, out n))
+                if (int.TryParse(quantity, out _))
                 {
 
                     try
@@ -276,20 +272,14 @@ namespace brasatia.PClasses
             var lines = new List<string>();
             using (PdfReader reader = new PdfReader(filePath))
             {
-                StringBuilder sb = new StringBuilder();
-
                 //Loop through each page of the document
                 for (var page = 1; page <= reader.NumberOfPages; page++)
                 {
-                    var t = new LocationTextExtractionStrategy();
+                    var strategy = new LocationTextExtractionStrategy();
 
-                    string text = "";
+                    string text = PdfTextExtractor.GetTextFromPage(reader, page, strategy);
 
-                    text = PdfTextExtractor.GetTextFromPage(reader, page, t);
-
-                    var temp = text.Split("\n");
-
-                    lines.AddRange(temp);
+                    lines.AddRange(text.Split("\n"));
                 }
             }
 
