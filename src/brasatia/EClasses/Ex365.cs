@@ -38,7 +38,7 @@ namespace brasatia.EClasses
             _credential = new NetworkCredential(username, password);
             _service = new Service(url, _credential);
 
-            var inbox = _service.GetFolder(folder);
+            _service.GetFolder(folder);
         }
 
         public List<EmailAttachment> GetPOs(string filter, bool hasAttachment = true)
